@@ -1,0 +1,8 @@
+using Eltador.RendererHost;
+
+namespace Eltador.StandaloneHost;
+
+public class StandaloneApplicationDirectories : ApplicationDirectories, IApplicationDirectories
+{
+    string IApplicationDirectories.RendererWriteable => RendererRoot;
+}
