@@ -15,7 +15,7 @@ public class CriticalFeedbackWindowFactory
 
     public EltadorWindow CreateCriticalDialog(string title = "", string subject = "", int rendererErrorCode = 0)
     {
-        var defaultTitle = Feedback.ErrorReport_Defaults_Title;
+        var defaultTitle = Localization.Feedback.ErrorReport_Defaults_Title;
 
         var feedbackWindow = _windowFactory();
         feedbackWindow.Title = title == "" ? defaultTitle : title;

@@ -1,0 +1,5 @@
+using Eltador.Logging.Collection;
+
+namespace Eltador.StandaloneHost;
+
+public class StandaloneHostLogFileCollector : ILogFileCollector;

@@ -1,0 +1,7 @@
+namespace Eltador.Execution;
+
+public interface IProcessProvider;
+
+public class ProcessProvider : IProcessProvider;
+
+public class ShellExecutor;

@@ -1,0 +1,5 @@
+namespace Eltador.FileSystem;
+
+public interface IFileSystemProvider;
+
+public class NativeFileSystemProvider : IFileSystemProvider;

@@ -1,0 +1,5 @@
+namespace Eltador.Logging.Collection;
+
+public interface ILogFileCollector;
+
+public class SmartLogFileFilter;

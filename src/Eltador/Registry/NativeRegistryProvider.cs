@@ -1,0 +1,5 @@
+namespace Eltador.Registry;
+
+public interface IRegistryProvider;
+
+public class NativeRegistryProvider : IRegistryProvider;

@@ -1,0 +1,5 @@
+using Eltador.Logging.Collection;
+
+namespace Eltador.RendererHost.LogCollection;
+
+public class RendererLogFileCollector : ILogFileCollector;

@@ -1,0 +1,3 @@
+namespace Eltador.RendererHost.SystemInfo;
+
+public interface ISystemInformationProvider;

@@ -1,0 +1,3 @@
+namespace Eltador.RendererHost.SystemInfo.Windows;
+
+public class WindowsSystemInformationProvider : ISystemInformationProvider;

@@ -1,0 +1,6 @@
+namespace Eltador.ViewModels;
+
+public static class WeakEventHandler
+{
+    public static event UnhandledExceptionEventHandler? FinalizerUnsubscribeException;
+}

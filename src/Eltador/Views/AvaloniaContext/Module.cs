@@ -1,0 +1,3 @@
+namespace Eltador.Views.AvaloniaContext;
+
+public class Module : Autofac.Module;
