@@ -17,7 +17,11 @@ public interface IComputerStatsInquirer
 
 public class ComputerStatsInquirer : IComputerStatsInquirer
 {
-    public MachineDesc GetMachineInfo() => new(
+    private readonly Lazy<MachineDesc> _machineInfo = new(ReadMachineInfo);
+
+    public MachineDesc GetMachineInfo() => _machineInfo.Value;
+
+    private static MachineDesc ReadMachineInfo() => new(
         GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024),
         RuntimeInformation.OSDescription,
         Environment.UserName,
