@@ -38,8 +38,10 @@ public static class User32
     [DllImport("user32", EntryPoint = "SetWindowsHookExW")]
     public static extern nint SetWindowsHookEx(WindowsHookType hookType, HookProcedure hookProcedure, nint module = 0, uint threadId = 0);
 
+    public static nint CallNextHookEx(int code, nint wParam, nint lParam, nint hook = 0) => CallNextHookEx(hook, code, wParam, lParam);
+
     [DllImport("user32")]
-    public static extern nint CallNextHookEx(int code, nint wParam, nint lParam, nint hook = 0);
+    private static extern nint CallNextHookEx(nint hook, int code, nint wParam, nint lParam);
 
     [DllImport("user32")]
     public static extern bool SetWindowPos(nint hWnd, nint hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
