@@ -8,9 +8,9 @@ public class CriticalFeedbackWindowFactory
 {
     private readonly Func<FeedbackWindow> _windowFactory;
 
-    public CriticalFeedbackWindowFactory(Func<FeedbackWindow> viewModelFactory)
+    public CriticalFeedbackWindowFactory(Func<FeedbackWindow> windowFactory)
     {
-        _windowFactory = viewModelFactory;
+        _windowFactory = windowFactory;
     }
 
     public EltadorWindow CreateCriticalDialog(string title = "", string subject = "", int rendererErrorCode = 0)

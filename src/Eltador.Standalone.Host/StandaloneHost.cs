@@ -41,7 +41,7 @@ public class StandaloneHost : EltadorApp
         AppDomain.CurrentDomain.UnhandledException += (_, e) =>
         {
             AppLogger.LogException((Exception)e.ExceptionObject, "Unhandled exception");
-            StartFeedbackWindowProcessAsync();
+            StartFeedbackWindowProcess();
         };
 
         TaskScheduler.UnobservedTaskException += (_, e) =>
@@ -70,7 +70,7 @@ public class StandaloneHost : EltadorApp
         return BuildAvaloniaApp().StartWithClassicDesktopLifetime(args, ShutdownMode.OnExplicitShutdown);
     }
 
-    private static void StartFeedbackWindowProcessAsync()
+    private static void StartFeedbackWindowProcess()
     {
         try
         {
