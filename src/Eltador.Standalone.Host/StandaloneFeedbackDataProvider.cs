@@ -42,7 +42,7 @@ public class StandaloneFeedbackDataProvider : IFeedbackDataProvider
     public async Task<FeedbackData> GetFeedbackDataAsync(string name, string email, string subject, string body, int rendererErrorCode)
     {
         var (machineInfo, fingerprint, defaultGpu) = await GetMachineInfoAsync();
-        FeedbackData data = new()
+        return new FeedbackData
         {
             EltadorVersion = _versionReader.ReadProductVersion(),
             RendererVersion = _eltadorInstance.GetVersion(),
@@ -62,7 +62,6 @@ public class StandaloneFeedbackDataProvider : IFeedbackDataProvider
             Language = _languagesProvider.ActiveLanguage.Name,
             RendererErrorCode = rendererErrorCode.ToString(),
         };
-        return data;
     }
 
     private Task<(MachineDesc machineInfo, byte[] fingerprint, string defaultGpu)> GetMachineInfoAsync()

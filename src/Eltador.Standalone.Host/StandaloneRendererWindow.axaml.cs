@@ -156,7 +156,7 @@ namespace Eltador.StandaloneHost
                 throw new OperationCanceledException("Renderer window closed");
             }
             var windowHandle = platformHandle.Handle;
-            var rendererStartupTask = EltadorRendererManager.StartRendererAsync(
+            var eltadorRendererManager = await EltadorRendererManager.StartRendererAsync(
                 _featureFlagProvider,
                 eltadorApiPointer: _eltadorApiInstanceProvider.ApiInstance,
                 windowHandle,
@@ -165,7 +165,6 @@ namespace Eltador.StandaloneHost
                 onRendererClosedCallback: OnRendererClosed,
                 onRendererErrorCallback: OnRendererError,
                 cancellationToken: cancellationToken);
-            var eltadorRendererManager = await rendererStartupTask;
             try
             {
                 cancellationToken.ThrowIfCancellationRequested();
