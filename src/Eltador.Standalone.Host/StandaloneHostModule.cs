@@ -1,5 +1,6 @@
 using Autofac;
 using Eltador.EltadorSettings.Localization;
+using Eltador.Endpoints;
 using Eltador.Execution;
 using Eltador.Feedback;
 using Eltador.Feedback.Client;
@@ -51,11 +52,11 @@ public class StandaloneHostModule : Module
         builder.RegisterModule<FingerprintProviderModule>();
         builder.RegisterType<StandaloneFeedbackDataProvider>().As<IFeedbackDataProvider>();
 
-        Eltador.RendererHost.WebServicesModule.WebServiceResolver<FeedbackClient, IFeedbackClient>.Register(
+        WebServicesModule.WebServiceResolver<FeedbackClient, IFeedbackClient>.Register(
             builder,
             FeedbackWebServiceOptions.UseFeedbackEndpoint);
         builder.RegisterType<FeedbackWindow>();
-        builder.RegisterType<ViewModels.Feedback.FeedbackViewModel>();
+        builder.RegisterType<FeedbackViewModel>();
         builder.RegisterType<ShellExecutor>();
         builder.RegisterType<VersionReader>().As<IVersionReader>();
         builder.RegisterType<StandaloneHostLogFileCollector>().As<ILogFileCollector>();
@@ -67,7 +68,7 @@ public class StandaloneHostModule : Module
 
         builder.RegisterType<HttpProvider>().As<IHttpProvider>().SingleInstance();
         builder.RegisterType<StandaloneProxyProvider>().As<IWebProxyProvider>().SingleInstance();
-        builder.RegisterType<Eltador.Endpoints.WebServicesEndpoints>().As<Eltador.Endpoints.IWebServiceEndpoints>().SingleInstance();
+        builder.RegisterType<WebServicesEndpoints>().As<IWebServiceEndpoints>().SingleInstance();
 
         builder.RegisterType<WindowsSystemInformationProvider>().As<ISystemInformationProvider>().SingleInstance();
 
